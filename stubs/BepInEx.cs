@@ -21,7 +21,7 @@ namespace BepInEx
     {
         protected BaseUnityPlugin()
         {
-            Logger = new ManualLogSource(GetType().GetCustomAttribute<BepInPlugin>()?.Name ?? GetType().Name);
+            Logger = new ManualLogSource(GetType().GetCustomAttribute<BepInPlugin>().Name);
         }
 
         protected ManualLogSource Logger { get; }
