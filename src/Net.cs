@@ -102,6 +102,8 @@ internal static class Net
 
     private static void OnStart(ulong sender, FastBufferReader reader)
     {
+        // Only the server sends Start; one from a client would skip Approve's checks.
+        if (sender != NetworkManager.ServerClientId) return;
         Read(reader, out int eater, out int victim);
         EatSession.Begin(eater, victim);
     }

@@ -119,6 +119,8 @@ public class PluginTests
         // Player 1 is another client's, alive; player 2 lies dead.
         PlayerControllerB[] p = World.Round(true, null, new Vector3(0f, 0f, 2f));
         Messages.Receive(Request, 99, 1, 2);
+        // A Start sent by a client is ignored, as it would skip those checks.
+        Messages.Receive(Start, p[1].actualClientId, 1, 2);
         p[2].deadBody.deactivated = true;
         Messages.Receive(Request, p[1].actualClientId, 1, 2);
         Assert.Empty(EatSession.Active);
