@@ -1,8 +1,3 @@
-using BepInEx;
-using BepInEx.Logging;
-using Unity.Collections;
-using Unity.Netcode;
-using HarmonyLib;
 using UnityEngine;
 
 namespace LethalCannibal;

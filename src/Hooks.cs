@@ -1,10 +1,4 @@
-using System;
-using BepInEx;
-using BepInEx.Logging;
 using GameNetcodeStuff;
-using Unity.Collections;
-using Unity.Netcode;
-using HarmonyLib;
 using UnityEngine;
 
 namespace LethalCannibal;

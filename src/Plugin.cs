@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using BepInEx;
 using BepInEx.Logging;
 using GameNetcodeStuff;
-using Unity.Collections;
-using Unity.Netcode;
 using HarmonyLib;
 using UnityEngine;
 
