@@ -3,10 +3,7 @@ using UnityEngine;
 
 namespace LethalCannibal;
 
-// ============================================================================
-// Hooks
-// ----------------------------------------------------------------------------
-
+/// <summary>The patch methods that Plugin.Awake joins to the game's methods.</summary>
 internal static class Hooks
 {
     /// <summary>Re-registers on every world join, hosting included.</summary>

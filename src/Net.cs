@@ -5,13 +5,10 @@ using Unity.Netcode;
 
 namespace LethalCannibal;
 
-// ============================================================================
-// Network
-//
-// Clients ask the server to eat through a named message; the server checks
-// the request and tells every client to start the eat.
-// ----------------------------------------------------------------------------
-
+/// <summary>
+/// Clients ask the server to eat through a named message; the server checks
+/// the request and tells every client to start the eat.
+/// </summary>
 internal static class Net
 {
     private const string RequestMsg = "LethalCannibal.Request";
