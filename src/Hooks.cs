@@ -23,8 +23,7 @@ internal static class Hooks
     /// request when F is pressed.</summary>
     public static void PlayerUpdate(PlayerControllerB __instance)
     {
-        PlayerControllerB local = Game.LocalPlayer;
-        if (__instance != local) return;
+        if (__instance != Game.LocalPlayer) return;
 
         // Cleared every frame so HoverTip never shows a stale target.
         hoverVictim = -1;
